@@ -718,11 +718,10 @@ namespace LV3327
         public UInt32 WriteCBUS(UInt32 ftHandle, int PortNum, int Data)
         {
             UInt32 ret;
-            // An out-of-range pin number returns 0 without touching the cache or the device. That
-            // 0 is the same value as FT_OK, so a caller cannot tell this case from success by the
-            // return value.
+            // An out-of-range pin number returns 0xffffffff without touching the cache or the
+            // device.
             if ((PortNum < 0) || (3 < PortNum))
-                return 0;
+                return 0xffffffff;
             switch (PortNum)
             {
                 case 0:
@@ -952,10 +951,9 @@ namespace LV3327
                     // nothing before the timeout set by SetTimeout.
                     if ((Buf[0] == Regist[0]) || (ReceivStream.Length > 1024))
                         break;
-                    // The Milliseconds component wraps every second, so this test can skip a due
-                    // DoEvents. DoEvents keeps the form responsive during long reads, but it also
+                    // DoEvents keeps the form responsive during long reads, but it also
                     // lets other event handlers run re-entrantly in the middle of this loop.
-                    if ((System.DateTime.Now - TimeOut).Milliseconds > 100)
+                    if ((System.DateTime.Now - TimeOut).TotalMilliseconds > 100)
                     {
                         System.Windows.Forms.Application.DoEvents();
                         TimeOut = System.DateTime.Now;
