@@ -131,7 +131,7 @@ namespace LV3327
         /// [Error] If the device is not a type that supplies VCP 
         /// [Error] If Driver is not VCP</param>
         [DllImport("ftd2xx.dll")]
-        private static extern UInt32 FT_GetComPortNumber(UInt32 ftHandle, out Int64 ComPortNumber);
+        private static extern UInt32 FT_GetComPortNumber(UInt32 ftHandle, out Int32 ComPortNumber);
 
         [DllImport("ftd2xx.dll")]
         private static extern UInt32 FT_SetBitMode(UInt32 ftHandle, byte Mask, byte Mode);
@@ -516,7 +516,7 @@ namespace LV3327
         /// <param name="ftHandle"> [in] Handle of the FT device.</param> 
         public Int64 GetCOMPortNumber(UInt32 ftHandle)
         {
-            Int64 com = 0;
+            Int32 com = 0;
             UInt32 ret;
             try { ret = FT_GetComPortNumber(ftHandle, out com); }
             catch { ret = (UInt32)FT_STATUS.FT_OTHER_ERROR; }
@@ -899,18 +899,16 @@ namespace LV3327
             }
             if (ret == (UInt32)FT_STATUS.FT_OK)
             {
-                // The buffer is two bytes larger than the queued count, so the returned array
-                // always ends in at least two zero bytes that were never received. Example: 5
-                // bytes queued gives a 7-byte array.
-                Buf = new byte[BufferSize + 2];
+                // The returned array holds just the bytes received: 5 bytes queued gives a 5-byte
+                // array, and an empty queue an empty one.
+                Buf = new byte[BufferSize];
                 if (BufferSize > 0)
                 {
                     try { ret = FT_Read(ftHandle, Buf, BufferSize, out BytesReceived); }
                     catch { ret = (UInt32)FT_STATUS.FT_NOT_SUPPORTED; }
+                    Array.Resize(ref Buf, (int)BytesReceived);
                 }
             }
-            // When the queue is empty, ret is still FT_OK, and a 2-byte zero array is returned
-            // rather than an empty one.
             if (ret == (UInt32)FT_STATUS.FT_OK)
                 return Buf;
             else
@@ -928,7 +926,7 @@ namespace LV3327
 
         public byte[] ReadTo(UInt32 ftHandle, string Str)
         {
-            // An empty terminator falls back to reading whatever is queued, padding included.
+            // An empty terminator falls back to reading whatever is queued.
             if (Str == "")
                 return Read(ftHandle);
             else

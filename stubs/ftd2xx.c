@@ -224,10 +224,10 @@ uint32_t FT_GetDriverVersion(uint32_t handle, uint32_t *version)
     return FT_OK;
 }
 
-uint32_t FT_GetComPortNumber(uint32_t handle, int64_t *com)
+uint32_t FT_GetComPortNumber(uint32_t handle, int32_t *com)
 {
     OPEN_DEVICE(d, handle);
-    *com = d->com;
+    *com = (int32_t)d->com;
     return FT_OK;
 }
 

@@ -119,7 +119,8 @@ namespace LV3327.Tests
             Assert.Equal("hello\n", ftdi.ReadStrTo(ftHandle, "\n"));
             Assert.Equal("rest", ftdi.ReadStr(ftHandle));
             Assert.Equal(OK, ftdi.Write(ftHandle, new byte[] { 1, 2, 3 }));
-            Assert.Equal(new byte[] { 1, 2, 3, 0, 0 }, ftdi.Read(ftHandle));
+            Assert.Equal(new byte[] { 1, 2, 3 }, ftdi.Read(ftHandle));
+            Assert.Empty(ftdi.Read(ftHandle));
             Assert.Equal(-1, ftdi.ReadByte(ftHandle));
             Assert.Equal(OK, ftdi.WriteByte(ftHandle, 0xC1));
             Assert.Equal(0xC1, ftdi.ReadByte(ftHandle));
