@@ -68,7 +68,7 @@ namespace LV3327
         /// the flag such as FT_LIST_BY_INDEX | FT_OPEN_BY_SERIAL_NUMBER placed in high 3 bytes.
         /// </param>
         /// <param name="Flags">
-        /// [out] The requested information. Refer to FT_СreateDeviceInfoList.
+        /// [out] The requested information. Refer to FT_CreateDeviceInfoList.
         /// </param>
         /// <param name="Handle">
         /// Handle of the device.
@@ -83,7 +83,7 @@ namespace LV3327
         /// the flag such as FT_LIST_BY_INDEX | FT_OPEN_BY_SERIAL_NUMBER placed in high 3 bytes.
         /// </param>
         /// <param name="Flags">
-        /// [out] The requested information. Refer to FT_СreateDeviceInfoList.
+        /// [out] The requested information. Refer to FT_CreateDeviceInfoList.
         /// </param>
         /// <param name="Handle">
         /// Handle of the device.
@@ -222,7 +222,7 @@ namespace LV3327
         private static extern UInt32 FT_GetDeviceInfoList(out FT_DEVICE_LIST_INFO_NODE[] Dest, out uint NumDevs);
 
         [DllImport("ftd2xx.dll")]
-        private static extern UInt32 FT_GetDeviceInfoDetail(UInt32 Index, out UInt32 Flags, out UInt32 Type, out UInt32 ID, out UInt32 LocId, StringBuilder SerualNumber, StringBuilder Description, UInt32 Handle);
+        private static extern UInt32 FT_GetDeviceInfoDetail(UInt32 Index, out UInt32 Flags, out UInt32 Type, out UInt32 ID, out UInt32 LocId, StringBuilder SerialNumber, StringBuilder Description, UInt32 Handle);
 
         #endregion
 
@@ -935,8 +935,8 @@ namespace LV3327
                 byte[] Buf = new byte[1];
                 UInt32 BytesReceived = 0;
                 MemoryStream ReceivStream= new MemoryStream();
-                byte[] Regist = System.Text.Encoding.ASCII.GetBytes(Str);
-                DateTime TimeOut = System.DateTime.Now;
+                byte[] Terminator = System.Text.Encoding.ASCII.GetBytes(Str);
+                DateTime LastDoEvents = System.DateTime.Now;
                 while (true)
                 {
                     try { ret = FT_Read(ftHandle, out Buf[0], 1, out BytesReceived); }
@@ -947,14 +947,14 @@ namespace LV3327
                     // Only the first character of Str is matched, and the stop byte is included in
                     // the result. Reading also stops after 1025 bytes, or when a read returns
                     // nothing before the timeout set by SetTimeout.
-                    if ((Buf[0] == Regist[0]) || (ReceivStream.Length > 1024))
+                    if ((Buf[0] == Terminator[0]) || (ReceivStream.Length > 1024))
                         break;
                     // DoEvents keeps the form responsive during long reads, but it also
                     // lets other event handlers run re-entrantly in the middle of this loop.
-                    if ((System.DateTime.Now - TimeOut).TotalMilliseconds > 100)
+                    if ((System.DateTime.Now - LastDoEvents).TotalMilliseconds > 100)
                     {
                         System.Windows.Forms.Application.DoEvents();
-                        TimeOut = System.DateTime.Now;
+                        LastDoEvents = System.DateTime.Now;
                     }
                 }
                 return ReceivStream.ToArray();
@@ -970,25 +970,25 @@ namespace LV3327
 
         public UInt32 WriteByte(UInt32 ftHandle, byte Buf)
         {
-            UInt32 BugBytes;
-            try { return FT_Write(ftHandle, out Buf, 1, out BugBytes); }
+            UInt32 BytesWritten;
+            try { return FT_Write(ftHandle, out Buf, 1, out BytesWritten); }
             catch { return (UInt32)FT_STATUS.FT_NOT_SUPPORTED; }
         }
 
         public UInt32 Write(UInt32 ftHandle, byte[] Buf)
         {
-            try { return FT_Write(ftHandle, Buf, (UInt32)Buf.Length, out UInt32 dummy); }
+            try { return FT_Write(ftHandle, Buf, (UInt32)Buf.Length, out UInt32 BytesWritten); }
             catch { return (UInt32)FT_STATUS.FT_NOT_SUPPORTED; }
         }
 
         public UInt32 WriteStr(UInt32 ftHandle, string Str)
         {
-            UInt32 RetValue, BugBytes;
+            UInt32 RetValue, BytesWritten;
             byte[] Buf = System.Text.Encoding.ASCII.GetBytes(Str);
             // An empty string sends nothing and reports success without calling the driver.
             if (Str == "")
                 return (UInt32)FT_STATUS.FT_OK;
-            try { RetValue = FT_Write(ftHandle, Buf, (UInt32)Buf.Length, out BugBytes); }
+            try { RetValue = FT_Write(ftHandle, Buf, (UInt32)Buf.Length, out BytesWritten); }
             catch { RetValue = (UInt32)FT_STATUS.FT_NOT_SUPPORTED; }
             return RetValue;
         }
