@@ -345,7 +345,7 @@ namespace LV3327
         {
             // The finalizer runs on the finalizer thread, not the UI thread that owns the timer.
             // FTDI_STOP is the call that stops polling on the UI thread.
-            FTDIDetectTimer.Enabled = false; ;
+            FTDIDetectTimer.Enabled = false;
         }
 
         public bool FTDI_START()
@@ -375,7 +375,7 @@ namespace LV3327
         /// </summary>
         private bool FT_SUCCESS(UInt32 status)
         {
-            return(status == 0);
+            return(status == (UInt32)FT_STATUS.FT_OK);
         }
 
         public bool FTDI_TIMER
@@ -672,7 +672,7 @@ namespace LV3327
             catch { ret = (UInt32)FT_STATUS.FT_NOT_SUPPORTED; }
             // Returns 0/0 when the IDs cannot be read.
             if (ret == (UInt32)FT_STATUS.FT_OK)
-                return new USBID((UInt32)VID, (UInt32)PID);
+                return new USBID(VID, PID);
             else
                 return new USBID(0, 0);
         }
@@ -772,7 +772,7 @@ namespace LV3327
             StringBuilder Manufacturer = new StringBuilder(32 + 2);
             StringBuilder ManufacturerId = new StringBuilder(16 + 2);
             StringBuilder Description = new StringBuilder(64 + 2);
-            StringBuilder SerialNumber = new StringBuilder(16 + 2); ;
+            StringBuilder SerialNumber = new StringBuilder(16 + 2);
 
             // FT_EE_ReadEx needs these header values set before the call. The same two signatures
             // are checked again by SetEEPROM before it will program anything.
@@ -880,7 +880,7 @@ namespace LV3327
             // A timeout with no byte returns -1, the same as a driver error, so every valid byte
             // is in the range 0..255.
             if ((ret == (UInt32)FT_STATUS.FT_OK) && (BytesReceived == 1))
-                return (int)data;
+                return data;
             else
                 return -1;
         }
@@ -964,8 +964,7 @@ namespace LV3327
         public string ReadStrTo(UInt32 ftHandle, string Str)
         {
             byte[] Buf = ReadTo(ftHandle, Str);
-            string Temp = System.Text.Encoding.ASCII.GetString(Buf);
-            return Temp;
+            return System.Text.Encoding.ASCII.GetString(Buf);
         }
 
         public UInt32 WriteByte(UInt32 ftHandle, byte Buf)

@@ -9,7 +9,7 @@ using Xunit;
 namespace LV3327.Tests
 {
     /// <summary>
-    /// Each job against the driver stand-in stubs/ftd2xx.c, with a devices file of its own.
+    /// FTDI's tasks against the driver stand-in stubs/ftd2xx.c, each with a devices file of its own.
     /// </summary>
     public class FTDITests
     {
