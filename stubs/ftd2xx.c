@@ -45,7 +45,7 @@ typedef struct {
 /* One FT232R, known by its serial number once it has been attached. */
 typedef struct {
     char serial[16];
-    int64_t com;
+    int32_t com;
     uint32_t handle; /* 0 while not open */
     /* serial line of the open handle: a loopback plug */
     uint32_t baud, read_timeout, write_timeout;
@@ -74,7 +74,7 @@ static void copy_string(char *to, const char *from, size_t size)
     to[size - 1] = 0;
 }
 
-static Device *device_of(const char *serial, int64_t com)
+static Device *device_of(const char *serial, int32_t com)
 {
     int i;
     Device *d;
@@ -104,7 +104,7 @@ static uint32_t scan(void)
 {
     const char *name = getenv("FTD2XX_DEVICES");
     char line[256], serial[64];
-    long long com;
+    int32_t com;
     int fields;
     Device *d;
     FILE *f;
@@ -114,7 +114,7 @@ static uint32_t scan(void)
     if ((f = fopen(name, "r")) == NULL)
         return FT_IO_ERROR;
     while (fgets(line, sizeof line, f) != NULL && attached_count < MAX_DEVICES) {
-        fields = sscanf(line, "%63s %lld", serial, &com);
+        fields = sscanf(line, "%63s %d", serial, &com);
         if (fields >= 1 && (d = device_of(serial, fields == 2 ? com : -1)) != NULL)
             attached[attached_count++] = (int)(d - devices);
     }
@@ -227,7 +227,7 @@ uint32_t FT_GetDriverVersion(uint32_t handle, uint32_t *version)
 uint32_t FT_GetComPortNumber(uint32_t handle, int32_t *com)
 {
     OPEN_DEVICE(d, handle);
-    *com = (int32_t)d->com;
+    *com = d->com;
     return FT_OK;
 }
 
